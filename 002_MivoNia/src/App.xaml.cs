@@ -69,7 +69,7 @@ namespace MivoNia
                     {
                         Title = "Attractions",
                     },
-                   new Contact()
+                   new Views.Contact()
                     {
                         Title = "Contact",
                     },
@@ -182,7 +182,7 @@ namespace MivoNia
 
         private async void ContactDirections_Clicked(object sender, EventArgs e)
         {
-            await Application.Current.MainPage.Navigation.PushModalAsync(new Contact(), true);
+            await Application.Current.MainPage.Navigation.PushModalAsync(new Views.Contact(), true);
         }
 
         private async void TapGestureRecognizer_Tapped(object sender, EventArgs e)

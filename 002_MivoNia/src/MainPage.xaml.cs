@@ -363,6 +363,19 @@ namespace MivoNia
 
         }
 
+        /// <summary>
+        /// The document for webView: the site at the configured base URL, framed as BuildYouTube
+        /// frames its video.
+        /// </summary>
+        private string webHtml()
+        {
+            string htmlSource = "<html><body style='background:transparent;margin:0px;padding:0px;'>";
+            htmlSource += $"<iframe style='width:100%;height:840px;margin:0px;padding:0px;background-color:#000;' src='{config.BaseURL()}' frameborder='0' allowfullscreen></iframe>";
+            htmlSource += "</body>";
+            htmlSource += "</html>";
+            return htmlSource;
+        }
+
         async void OnBackButtonClicked(System.Object sender, System.EventArgs e)
         {
             if (webView.CanGoBack)
@@ -448,7 +461,7 @@ namespace MivoNia
             }
             else
             {
-                await Application.Current.MainPage.Navigation.PushModalAsync(new Video(YouTubeEnum[0].URL), true);
+                await Application.Current.MainPage.Navigation.PushModalAsync(new Views.Video(YouTubeEnum[0].URL), true);
             }
         }
 

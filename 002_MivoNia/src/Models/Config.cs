@@ -10,8 +10,8 @@ namespace MivoNia.Models
     {
 
         public string FontBrothersbold() => "brothersbold";
-        /* Base url of web server */
-        public string BaseURL() => "https://www.mivonia.example";
+        /* Base url of web server; MIVONIA_BASE_URL points it elsewhere */
+        public string BaseURL() => Environment.GetEnvironmentVariable("MIVONIA_BASE_URL") ?? "https://www.mivonia.example";
         public string TicketsURL() => "https://www.mivonia.example/p/tickets";
         public string AttractionsURL() => "https://www.mivonia.example/p/attractions";        
         public ImageSource LogoResource()

@@ -23,7 +23,7 @@ namespace MivoNia.Services
 
             // The service answers in XML, which is converted to JSON so fields can be read by
             // path.
-            Uri Uri = new Uri(string.Format($"https://www.mivonia.example/services/widgetservice.asmx/GetWidgetModuleItemData?widgetModuleItemID={id}", string.Empty));
+            Uri Uri = new Uri(string.Format($"{new Config().BaseURL()}/services/widgetservice.asmx/GetWidgetModuleItemData?widgetModuleItemID={id}", string.Empty));
             try
             {
                 using (var client = new Config().HTTPClient())
@@ -39,9 +39,9 @@ namespace MivoNia.Services
                         doc.LoadXml(content);
                         string json = JsonConvert.SerializeXmlNode(doc);
                         // When the XML has a single SlideDTO, the converter yields an object
-                        // rather than an array, so this loop would walk its properties and the
-                        // cast on the next line throws into the catch.
+                        // rather than an array, so it is read as a list of one.
                         var list = Newtonsoft.Json.Linq.JObject.Parse(json)["BaseWidgetDTO"]["Slides"]["SlideDTO"];
+                        if (list is Newtonsoft.Json.Linq.JObject) list = new Newtonsoft.Json.Linq.JArray(list);
                         foreach (var item in list)
                         {
                             var data = (Newtonsoft.Json.Linq.JObject)item;
@@ -75,7 +75,7 @@ namespace MivoNia.Services
 
             var rssEnum = new List<RSS>();
             
-            Uri Uri = new Uri(string.Format($"https://www.mivonia.example/services/widgetservice.asmx/GetWidgetModuleItemData?widgetModuleItemID={id}", string.Empty));
+            Uri Uri = new Uri(string.Format($"{new Config().BaseURL()}/services/widgetservice.asmx/GetWidgetModuleItemData?widgetModuleItemID={id}", string.Empty));
             try
             {
                 using (var client = new Config().HTTPClient())
@@ -131,7 +131,7 @@ namespace MivoNia.Services
         public async Task<YouTube> GetYouTube()
         {
             var yt = new YouTube();
-            Uri Uri = new Uri(string.Format($"https://www.mivonia.example/services/widgetservice.asmx/GetWidgetModuleItemData?widgetModuleItemID=6", string.Empty));
+            Uri Uri = new Uri(string.Format($"{new Config().BaseURL()}/services/widgetservice.asmx/GetWidgetModuleItemData?widgetModuleItemID=6", string.Empty));
             try
             {
                 using (var client = new Config().HTTPClient())
