@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
+using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using MivoNia.Droid;
 using WidgetService;
@@ -48,9 +49,12 @@ namespace MivoNia.Tests
             return Host.Launch(typeof(MainActivity));
         }
 
+        /// <summary>Stops the service off the host's main thread, which is this one.</summary>
+        protected void StopService() => Task.Run(() => Service?.StopAsync() ?? Task.CompletedTask).Wait();
+
         public void Dispose()
         {
-            Service?.StopAsync().Wait();
+            StopService();
             Environment.SetEnvironmentVariable("MIVONIA_BASE_URL", null);
         }
     }

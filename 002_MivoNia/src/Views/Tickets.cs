@@ -88,8 +88,8 @@ namespace MivoNia.Views
             // When no entries were loaded, an alert is shown instead of opening the browser.
             if (TicketsEnum != null && TicketsEnum.Count > 0)
             {
-                // This always opens the first entry's URL, whichever control raised the event.
-                await Browser.OpenAsync(TicketsEnum[0].URL, new BrowserLaunchOptions { LaunchMode = BrowserLaunchMode.SystemPreferred, TitleMode = BrowserTitleMode.Show });
+                // A ticket's picture opens its own URL; the TICKETS button opens the first entry's.
+                await Browser.OpenAsync((sender as ImageButton)?.CommandParameter as string ?? TicketsEnum[0].URL, new BrowserLaunchOptions { LaunchMode = BrowserLaunchMode.SystemPreferred, TitleMode = BrowserTitleMode.Show });
             }
             else
             {
