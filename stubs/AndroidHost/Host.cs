@@ -147,8 +147,8 @@ namespace Xamarin.Forms.Platform.Android
                 Console.Write(host.Screen());
                 for (string line; (line = Console.ReadLine()) != null;)
                 {
-                    try { host.Touch(line); }
-                    catch (ArgumentException e) { Console.WriteLine(e.Message); }
+                    if (host.Act(line)) host.RunUntilIdle();
+                    else Console.WriteLine($"nothing to touch: {line}");
                     Console.Write(host.Screen());
                 }
                 return 0;
@@ -189,7 +189,10 @@ namespace Xamarin.Forms.Platform.Android
             }
         }
 
-        public override void OperationStarted() => Interlocked.Increment(ref outstanding);
+        public override void OperationStarted()
+        {
+            lock (queue) outstanding++;
+        }
 
         public override void OperationCompleted()
         {
@@ -229,36 +232,39 @@ namespace Xamarin.Forms.Platform.Android
         /// <summary>One touch: "tap NAME", "back", or "push TITLE | BODY"; then runs until idle.</summary>
         public void Touch(string line)
         {
-            var (verb, rest) = (line.Split(' ')[0], line.Substring(line.IndexOf(' ') + 1).Trim());
-            if (verb == "tap") Tap(rest);
-            else if (verb == "back" && Top != app.MainPage) app.MainPage.Navigation.PopModalAsync();
-            else if (verb == "push") OneSignal.Default.Open(new OneSignalSDK.Xamarin.Core.Notification { title = rest.Split('|')[0].Trim(), body = rest.Split('|').Last().Trim() });
-            else if (verb != "back") throw new ArgumentException($"no such touch: {line}");
+            if (!Act(line)) throw new ArgumentException($"nothing to touch: {line}");
             RunUntilIdle();
         }
 
-        void Tap(string name)
+        bool Act(string line)
+        {
+            var (verb, rest) = (line.Split(' ')[0], line.Substring(line.IndexOf(' ') + 1).Trim());
+            if (verb == "tap") return Tap(rest);
+            if (verb == "back" && Top != app.MainPage) app.MainPage.Navigation.PopModalAsync();
+            else if (verb == "push") OneSignal.Default.Open(new OneSignalSDK.Xamarin.Core.Notification { title = rest.Split('|')[0].Trim(), body = rest.Split('|').Last().Trim() });
+            return verb == "back" || verb == "push";
+        }
+
+        bool Tap(string name)
         {
             if (alerts.Count > 0)
             {
                 var alert = alerts.Last();
-                if (name != alert.Accept && name != alert.Cancel) throw new ArgumentException($"the alert has no button {name}");
+                if (name != alert.Accept && name != alert.Cancel) return false;
                 alerts.Remove(alert);
                 alert.SetResult(name == alert.Accept);
-                return;
+                return true;
             }
             foreach (var element in Visible(Top))
             {
-                if (element is Button button && button.Text == name) { button.SendClicked(); return; }
-                if (element is ImageButton image && Name(image) == name) { image.SendClicked(); return; }
-                var span = (element as Label)?.FormattedText?.Spans.FirstOrDefault(s => s.Text?.Trim() == name && s.GestureRecognizers.Count > 0);
-                if (span != null)
-                {
+                if (element is Button button && button.Text == name) button.SendClicked();
+                else if (element is ImageButton image && Name(image) == name) image.SendClicked();
+                else if ((element as Label)?.FormattedText?.Spans.FirstOrDefault(s => s.Text?.Trim() == name && s.GestureRecognizers.Count > 0) is Span span)
                     foreach (var tap in span.GestureRecognizers.OfType<TapGestureRecognizer>()) tap.SendTapped((View)element);
-                    return;
-                }
+                else continue;
+                return true;
             }
-            throw new ArgumentException($"nothing named {name} on the screen");
+            return false;
         }
 
         /// <summary>The top page as text; [x] can be tapped.</summary>

@@ -48,7 +48,7 @@ namespace OneSignalSDK.Xamarin
 
 namespace OneSignalSDK.Xamarin.Core
 {
-    public enum LogLevel { NONE, FATAL, ERROR, WARN, INFO, DEBUG, VERBOSE }
+    public enum LogLevel { ERROR, INFO }
 
     public class Notification
     {

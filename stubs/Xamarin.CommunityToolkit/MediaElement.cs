@@ -11,8 +11,6 @@ namespace Xamarin.CommunityToolkit.Core
         public string Uri { get; set; }
 
         public static implicit operator MediaSource(string uri) => uri == null ? null : new MediaSource { Uri = uri };
-
-        public override string ToString() => Uri;
     }
 }
 
