@@ -113,8 +113,10 @@ namespace MivoNia
 
                 });
             }
-            // These handlers are added again on every OnAppearing, so after N appearances each
-            // navigation fires Wv_Navigated N times.
+            // The handlers are removed before they are added, so each navigation fires
+            // Wv_Navigated once however often the page appears.
+            webView.Navigated -= Wv_Navigated;
+            webView.Navigating -= Wv_Navigating;
             webView.Navigated += Wv_Navigated;
             webView.Navigating += Wv_Navigating;
             return;
@@ -141,6 +143,7 @@ namespace MivoNia
                 {
                     // Get the actual stream
                     var stream = await youtube.Videos.Streams.GetAsync(streamInfo);
+                    stream.Dispose();
 
                     // Only the stream URL is assigned. Playback is stopped so the element loads
                     // without starting.
@@ -219,7 +222,7 @@ namespace MivoNia
                     }
                     else
                     {
-                        btnYouTube.Source = ImageSource.FromStream(() => new System.IO.MemoryStream(new WebClient().DownloadData(yt.ImageWithPath)));
+                        btnYouTube.Source = ImageSource.FromStream(() => { using (var client = new WebClient()) return new System.IO.MemoryStream(client.DownloadData(yt.ImageWithPath)); });
                     }
 
 
@@ -259,7 +262,7 @@ namespace MivoNia
                     }
                     else
                     {
-                        img.Source = ImageSource.FromStream(() => new System.IO.MemoryStream(new WebClient().DownloadData(yy.ImageWithPath)));
+                        img.Source = ImageSource.FromStream(() => { using (var client = new WebClient()) return new System.IO.MemoryStream(client.DownloadData(yy.ImageWithPath)); });
                     }
 
 
@@ -384,11 +387,11 @@ namespace MivoNia
             }
             else
             {
-                // When there is no history, a fresh source is built here but never assigned to
-                // webView.
+                // When there is no history, the web view is reloaded with a fresh source.
                 var html = new HtmlWebViewSource();
                 html.BaseUrl = config.BaseURL();
                 html.Html = webHtml();
+                webView.Source = html;
 
             }
         }

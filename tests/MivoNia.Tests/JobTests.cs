@@ -120,6 +120,11 @@ namespace MivoNia.Tests
                 "browser: https://tickets.example.com/weekend",
                 "browser: https://tickets.example.com/weekend",
                 "browser: https://tickets.example.com/day"], StandIn.Asked);
+            OneSignal.Default.Open(new OneSignalSDK.Xamarin.Core.Notification { title = "Gates open" });
+            host.RunUntilIdle();
+            host.Touch("tap View it");
+            host.Touch("back");
+            Assert.Equal(2, host.Top.FindByName<StackLayout>("skTicketList").Children.Count);
         }
 
         [Fact]
@@ -194,6 +199,9 @@ namespace MivoNia.Tests
             Assert.StartsWith("== Contact ==", host.Screen());
             host.Touch("tap Back");
             Assert.StartsWith("== MainPage ==", host.Screen());
+            host.Top.FindByName<WebView>("webView").SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, null, "https://elsewhere.example/", WebNavigationResult.Success));
+            host.RunUntilIdle();
+            Assert.Equal(["browser: https://talsalix.example?from=mivoniaapp", "browser: https://elsewhere.example/"], StandIn.Asked);
         }
     }
 }

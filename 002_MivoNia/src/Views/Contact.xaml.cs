@@ -82,7 +82,8 @@ namespace MivoNia.Views
                     // synchronously when the image is loaded, not when the button is built.
                     img.Source = ImageSource.FromStream( () =>
                     {                        
-                        return new MemoryStream(new WebClient().DownloadData(r.ImageWithPath));
+                        using (var client = new WebClient())
+                            return new MemoryStream(client.DownloadData(r.ImageWithPath));
                     });
                 }
 

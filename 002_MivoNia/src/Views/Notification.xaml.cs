@@ -54,7 +54,8 @@ namespace MivoNia.Views
                         // until the data arrives, and a failed download surfaces in the image
                         // loader.
                         img.Source = ImageSource.FromStream(() => {
-                            return new System.IO.MemoryStream(new WebClient().DownloadData(url));
+                            using (var client = new WebClient())
+                                return new System.IO.MemoryStream(client.DownloadData(url));
                         });
                     }
                 }

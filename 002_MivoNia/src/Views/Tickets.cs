@@ -30,6 +30,7 @@ namespace MivoNia.Views
         }
         private async Task LoadTickets()
         {
+            skTicketList.Children.Clear();
             foreach(var r in TicketsEnum)
             {
                 // An entry carrying an ErrorMessage marks a failed load. Each such entry shows the
@@ -53,7 +54,7 @@ namespace MivoNia.Views
                         // On other platforms the image bytes are downloaded with WebClient, which
                         // blocks, whenever the stream is requested. The bytes are then wrapped in
                         // a MemoryStream.
-                        image.Source = ImageSource.FromStream(() => new System.IO.MemoryStream(new System.Net.WebClient().DownloadData(r.ImageWithPath)));
+                        image.Source = ImageSource.FromStream(() => { using (var client = new System.Net.WebClient()) return new System.IO.MemoryStream(client.DownloadData(r.ImageWithPath)); });
                     }
                     image.Margin = new Thickness(10);
                     image.HorizontalOptions = LayoutOptions.Start;

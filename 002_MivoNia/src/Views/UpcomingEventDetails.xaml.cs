@@ -44,7 +44,7 @@ namespace MivoNia.Views
                 {
                     // Outside Android the image bytes are fetched here and wrapped in a stream;
                     // the lambda runs each time the image loads that stream.
-                    img.Source = ImageSource.FromStream(() => new MemoryStream(new WebClient().DownloadData(UpcomingEvent.ImageWithPath)));
+                    img.Source = ImageSource.FromStream(() => { using (var client = new WebClient()) return new MemoryStream(client.DownloadData(UpcomingEvent.ImageWithPath)); });
                 }
             }
             // Runs on every appearance, so returning from a partner's site reloads the feed and
@@ -89,7 +89,7 @@ namespace MivoNia.Views
                 {
                     // Same stream path as the event picture; the lambda reads r from this
                     // iteration, so each button keeps its own partner's image.
-                    imgBtn.Source = ImageSource.FromStream(() => new MemoryStream(new WebClient().DownloadData(r.ImageWithPath)));
+                    imgBtn.Source = ImageSource.FromStream(() => { using (var client = new WebClient()) return new MemoryStream(client.DownloadData(r.ImageWithPath)); });
                 }
                 imgBtn.Clicked += Img_Clicked;
 

@@ -64,6 +64,7 @@ namespace MivoNia.Views
                 if (streamInfo != null)
                 {
                     var stream = await youtube.Videos.Streams.GetAsync(streamInfo);
+                    stream.Dispose();
 
                     mediaElement.Source = streamInfo.Url;
                     mediaElement.Focus();
