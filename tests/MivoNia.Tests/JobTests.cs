@@ -120,8 +120,7 @@ namespace MivoNia.Tests
                 "browser: https://tickets.example.com/weekend",
                 "browser: https://tickets.example.com/weekend",
                 "browser: https://tickets.example.com/day"], StandIn.Asked);
-            OneSignal.Default.Open(new OneSignalSDK.Xamarin.Core.Notification { title = "Gates open" });
-            host.RunUntilIdle();
+            host.Touch("push Gates open | Come early");
             host.Touch("tap View it");
             host.Touch("back");
             Assert.Equal(2, host.Top.FindByName<StackLayout>("skTicketList").Children.Count);
