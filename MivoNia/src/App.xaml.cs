@@ -90,9 +90,8 @@ namespace MivoNia
                 // received.
                 OneSignal.Default.NotificationWillShow += _notificationReceived;
             }
-            catch (Exception error)
+            catch (Exception)
             {
-                var message = error.Message;
             }
 
             // Android starts on Splash; every other platform goes straight to MainPage.
@@ -104,8 +103,6 @@ namespace MivoNia
             {
                 MainPage = new MainPage();
             }
-
-            var _config = new Config();
         }
 
         /// <summary>
@@ -116,8 +113,6 @@ namespace MivoNia
         {
             try
             {
-                var payload = result.notification;
-                var action = result.action;
                 //execute when notification opened
                 if (await Current.MainPage.DisplayAlert("New Notification", result.notification.title, "View it", "Close"))
                 {

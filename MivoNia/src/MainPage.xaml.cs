@@ -68,12 +68,6 @@ namespace MivoNia
 
             await System.Threading.Tasks.Task.WhenAll(tasks);
 
-            WebView wv = new WebView();
-            var html = new HtmlWebViewSource();
-            html.BaseUrl = config.BaseURL();
-
-            var mydoc = new HtmlWebViewSource();
-
             // This pass renders whatever UpcomingEvents already holds. On the first visit that
             // list is still empty, so no cards are built and the strip only toggles its loader.
             Device.BeginInvokeOnMainThread(async () =>
@@ -132,7 +126,6 @@ namespace MivoNia
                 var youtube = new YoutubeClient();
 
                 var video = await youtube.Videos.GetAsync(yt.URL);
-                var title = video.Url;
                 var streamManifest = await youtube.Videos.Streams.GetManifestAsync(video.Id);
 
                 // Muxed streams carry audio and video together, so MediaElement can play the URL
@@ -163,10 +156,8 @@ namespace MivoNia
                     btnPlayVideo.IsVisible = false;
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-
-                var aa = ex.Message;
                 mediaElement.IsVisible = false;
                 loaderMain.IsVisible = false;
             }
@@ -187,27 +178,22 @@ namespace MivoNia
                 var youtube = new YoutubeClient();
 
                 var video = await youtube.Videos.GetAsync(yt.URL);
-                var title = video.Title;
-                var author = video.Duration;
-                // The last thumbnail is taken as the largest one. If the list is empty, m is null,
-                // and the catch block then applies the fallback.
-                var m = video.Thumbnails.LastOrDefault();
-                var Path = m.Url;
+                // The last thumbnail is taken as the largest one. If the list is empty, thumbnail is
+                // null, and the catch block then applies the fallback.
+                var thumbnail = video.Thumbnails.LastOrDefault();
 
 
 
 
-                btnYouTube.Source = Path;
+                btnYouTube.Source = thumbnail.Url;
                 btnPlayVideo.IsVisible = true;
                 loaderMain.IsVisible = false;
 
 
 
             }
-            catch (Exception ez)
+            catch (Exception)
             {
-                var yy = ez.Message;
-
                 loaderMain.IsVisible = false;
                 btnPlayVideo.IsVisible = true;
                 YouTubeDirectUrl = yt.URL;
@@ -227,9 +213,8 @@ namespace MivoNia
 
 
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    var oo = ex.Message;
                 }
             }
             // This trigger is set whether the thumbnail load succeeded or fell back.
@@ -252,17 +237,17 @@ namespace MivoNia
 
 
 
-                foreach (var yy in events)
+                foreach (var upcomingEvent in events)
                 {
                     Xamarin.Forms.ImageButton img = new Xamarin.Forms.ImageButton();
 
                     if (Device.RuntimePlatform == "Android")
                     {
-                        img.Source = yy.ImageWithPath;
+                        img.Source = upcomingEvent.ImageWithPath;
                     }
                     else
                     {
-                        img.Source = ImageSource.FromStream(() => { using (var client = new WebClient()) return new System.IO.MemoryStream(client.DownloadData(yy.ImageWithPath)); });
+                        img.Source = ImageSource.FromStream(() => { using (var client = new WebClient()) return new System.IO.MemoryStream(client.DownloadData(upcomingEvent.ImageWithPath)); });
                     }
 
 
@@ -273,10 +258,10 @@ namespace MivoNia
                     img.Aspect = Aspect.AspectFill;
                     // The title is the only link back to the event. Img_Clicked matches on it, so
                     // if two events share a title, the first one is always opened.
-                    img.CommandParameter = yy.Title;
+                    img.CommandParameter = upcomingEvent.Title;
                     img.Clicked += Img_Clicked;
                     Label lblTitle = new Label();
-                    lblTitle.Text = yy.Title;
+                    lblTitle.Text = upcomingEvent.Title;
                     lblTitle.TextColor = Color.White;
                     lblTitle.HorizontalTextAlignment = TextAlignment.Center;
                     lblTitle.FontSize = 25;
@@ -301,14 +286,14 @@ namespace MivoNia
 
             try
             {
-                // A missing match gives a null ss, which is still passed to UpcomingEventDetails.
+                // A missing match gives a null selectedEvent, which is still passed to
+                // UpcomingEventDetails.
                 string command = (sender as ImageButton).CommandParameter as System.String;
-                RSS ss = UpcomingEvents.Where(x => x.Title == command).FirstOrDefault();
-                await Navigation.PushModalAsync(new UpcomingEventDetails(ss), true);
+                RSS selectedEvent = UpcomingEvents.Where(x => x.Title == command).FirstOrDefault();
+                await Navigation.PushModalAsync(new UpcomingEventDetails(selectedEvent), true);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var rr = ex.Message;
                 await this.DisplayAlert("Error", "Could not load Event Details", "Ok");
                 return;
             }
@@ -334,9 +319,8 @@ namespace MivoNia
                     lblEventDates2.Text = fun.AfterEventMessage.ToUpper();
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var t = ex.Message;
                 stkEventsTil.IsVisible = false;
             }
 
@@ -407,8 +391,6 @@ namespace MivoNia
 
         void Wv_Navigating(Object sender, WebNavigatingEventArgs e)
         {
-            string url = e.Url;
-
         }
         /// <summary>
         /// Any page that loads outside the configured base URL is reopened in the system browser.
@@ -416,8 +398,6 @@ namespace MivoNia
         /// </summary>
         private async void Wv_Navigated(System.Object sender, Xamarin.Forms.WebNavigatedEventArgs e)
         {
-            string url = e.Url;
-            string ugrl = $"{config.BaseURL()}/";
             if (!e.Url.Contains($"{config.BaseURL()}"))
             {
                 await Browser.OpenAsync(e.Url, new BrowserLaunchOptions
@@ -433,13 +413,11 @@ namespace MivoNia
 
         private void wvYouTube_Navigated(System.Object sender, Xamarin.Forms.WebNavigatedEventArgs e)
         {
-            string url = e.Url;
             loaderMain.IsVisible = false;
         }
 
         private void wvYouTube_Navigating(System.Object sender, Xamarin.Forms.WebNavigatingEventArgs e)
         {
-            string url = e.Url;
             loaderMain.IsVisible = false;
         }
 

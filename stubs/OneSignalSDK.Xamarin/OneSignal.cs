@@ -41,7 +41,7 @@ namespace OneSignalSDK.Xamarin
         public void Open(Notification notification)
         {
             var shown = NotificationWillShow != null ? NotificationWillShow(notification) : notification;
-            NotificationOpened?.Invoke(new NotificationOpenedResult { notification = shown, action = new NotificationAction() });
+            NotificationOpened?.Invoke(new NotificationOpenedResult { notification = shown });
         }
     }
 }
@@ -54,19 +54,11 @@ namespace OneSignalSDK.Xamarin.Core
     {
         public string title { get; set; }
         public string body { get; set; }
-        public string rawPayload { get; set; }
-        public Dictionary<string, object> additionalData { get; set; }
         public string bigPicture { get; set; }
-    }
-
-    public class NotificationAction
-    {
-        public string actionID { get; set; }
     }
 
     public class NotificationOpenedResult
     {
         public Notification notification { get; set; }
-        public NotificationAction action { get; set; }
     }
 }

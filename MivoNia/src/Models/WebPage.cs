@@ -11,8 +11,7 @@ namespace MivoNia.Models
         /// </summary>
         public string EventDates(string url)
         {
-            var json = string.Empty;
-            return json;
+            return string.Empty;
         }
     }
 }

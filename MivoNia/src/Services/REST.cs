@@ -57,9 +57,8 @@ namespace MivoNia.Services
             }
             catch (Exception err)
             {
-                var message = err.Message;
                 var rss = new RSS();
-                rss.ErrorMessage = message;
+                rss.ErrorMessage = err.Message;
                 rssEnum.Add(rss);
             }         
             
@@ -98,9 +97,8 @@ namespace MivoNia.Services
                             rss.URL = (string)list["BaseWidgetDTO"]["Slides"]["SlideDTO"]["URL"];
                             rss.ImageWithPath = (string)list["BaseWidgetDTO"]["Slides"]["SlideDTO"]["ImageWithPath"];
                         }
-                        catch (Exception err)
+                        catch (Exception)
                         {
-                            var xerr = err.Message;
                         }
                         rss.NumberOfDays = (string)list["BaseWidgetDTO"]["NumberOfDays"];
                         rss.DateString = (string)list["BaseWidgetDTO"]["DateString"];
@@ -114,9 +112,8 @@ namespace MivoNia.Services
             }
             catch (Exception err)
             {
-                var message = err.Message;
                 var rss = new RSS();
-                rss.ErrorMessage = message;
+                rss.ErrorMessage = err.Message;
                 rssEnum.Add(rss);
             }
             
@@ -153,9 +150,8 @@ namespace MivoNia.Services
                     }
                 }
             }
-            catch (Exception err)
+            catch (Exception)
             {
-                var message = err.Message;
             }
             return yt;
 

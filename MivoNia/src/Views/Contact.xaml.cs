@@ -57,8 +57,7 @@ namespace MivoNia.Views
         async Task LoadSponsors()
         {
 
-            List<RSS> events = new List<RSS>();
-            events = SponsorsEnum;
+            List<RSS> events = SponsorsEnum;
 
             // A one-millisecond delay yields once before the loader is shown and the row is
             // rebuilt.
@@ -97,7 +96,6 @@ namespace MivoNia.Views
                 // back into the feed list.
                 img.CommandParameter = r.URL;
                 img.Clicked += Img_Clicked;
-                img.BackgroundColor = Color.White;
                 
                 img.VerticalOptions = LayoutOptions.Center;
 
@@ -124,9 +122,8 @@ namespace MivoNia.Views
                     TitleMode = BrowserTitleMode.Show
                 });
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var errorMessage = ex.Message;
                 await DisplayAlert("Error", "Could not load Event Details", "Ok");
             }
         }
@@ -157,31 +154,29 @@ namespace MivoNia.Views
                 string email = (((Button)sender).CommandParameter) as string;                
                 await SendEmail(email);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var errorMessage = ex.Message;
                 await DisplayAlert("Error", "Could not load Email", "Ok");
             }
         }
 
         public async Task SendEmail(string to)
         {
-            List<string> s = new List<string>();
-            s.Add(to);
+            List<string> messageRecipients = new List<string>();
+            messageRecipients.Add(to);
 
             try
             {
                 var message = new EmailMessage
                 {
                     Subject = "MivoNia Mobile Request",
-                    To = s,
+                    To = messageRecipients,
                 };
                 await Email.ComposeAsync(message);
             }
-            catch (FeatureNotSupportedException fbsEx)
+            catch (FeatureNotSupportedException)
             {
                 // Email is not supported on this device
-                var error = fbsEx;
                 await DisplayAlert("Error", "Email is not supported on this device.", "Ok");
             }
             catch (Exception ex)
@@ -210,14 +205,12 @@ namespace MivoNia.Views
                 PhoneDialer.Open(number);
 
             }
-            catch (ArgumentNullException anEx)
+            catch (ArgumentNullException)
             {
-                var err = anEx;
                 await DisplayAlert("Error", "Phone number wrong", "Ok");
             }
-            catch (FeatureNotSupportedException ex)
+            catch (FeatureNotSupportedException)
             {
-                var error = ex;
                 // Phone Dialer is not supported on this device.
                 await DisplayAlert("Error", "Phone Dialer is not supported on this device.", "Ok");
             }

@@ -47,9 +47,8 @@ namespace MivoNia.Views
 
                 await SendEmail(email);
             }
-            catch(Exception ex)
+            catch(Exception)
             {
-                var errorMessage = ex.Message;
                 await DisplayAlert("Error", "Could not load Email", "Ok");
             }
 
@@ -73,9 +72,8 @@ namespace MivoNia.Views
                 await Email.ComposeAsync(message);
             }
 
-            catch (FeatureNotSupportedException fbsEx)
+            catch (FeatureNotSupportedException)
             {
-                var notSupported = fbsEx;
                 // Email is not supported on this device
                 await DisplayAlert("Error", "Email is not supported on this device.", "Ok");
             }
@@ -109,16 +107,14 @@ namespace MivoNia.Views
                 // their alerts.
                 PhoneDialer.Open(number);
             }
-            catch (ArgumentNullException anEx)
+            catch (ArgumentNullException)
             {
                 // Number was null or white space
-                var nullNumber = anEx;
                 await DisplayAlert("Error", "Phone number wrong", "Ok");
             }
-            catch (FeatureNotSupportedException ex)
+            catch (FeatureNotSupportedException)
             {
                 // Phone Dialer is not supported on this device.
-                var notSupported = ex;
                 await DisplayAlert("Error", "Phone Dialer is not supported on this device.", "Ok");
             }
             catch (Exception ex)

@@ -32,11 +32,6 @@ namespace MivoNia.Views
                 lblTitle.Text = OneSignalResult.notification.title;
                 lblBody.Text = OneSignalResult.notification.body;
 
-                var Title = OneSignalResult.notification.rawPayload;
-                var Body = OneSignalResult.notification.body;
-                var AdditionalData = OneSignalResult.notification.additionalData;
-                var actionId = OneSignalResult.action.actionID;
-
 
                 if (!string.IsNullOrEmpty(OneSignalResult.notification.bigPicture))
                 {
@@ -46,7 +41,7 @@ namespace MivoNia.Views
                     // memory.
                     if (Device.RuntimePlatform == Device.Android)
                     {
-                        img.Source = (ImageSource)url;
+                        img.Source = url;
                     }
                     else
                     {
@@ -58,14 +53,6 @@ namespace MivoNia.Views
                                 return new System.IO.MemoryStream(client.DownloadData(url));
                         });
                     }
-                }
-
-                if (AdditionalData != null) {
-                    try
-                    {
-                        var HasAction1 = AdditionalData.Count > 0;
-                    }
-                    catch(Exception ex) { var Err = ex.Message; }
                 }
             }
         }

@@ -60,8 +60,7 @@ namespace MivoNia.Views
         }
         async Task LoadSponsors()
         {
-            var events = new List<RSS>();
-            events = SponsorsEnum;
+            var events = SponsorsEnum;
 
             await Task.Delay(1); // Give the UI time to breathe
             loader.IsVisible = true;
@@ -126,9 +125,8 @@ namespace MivoNia.Views
                     TitleMode = BrowserTitleMode.Show,
                 });
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var msg = ex.Message;
                 await this.DisplayAlert("Error", "Could not load Event Details", "Ok");
 
             }

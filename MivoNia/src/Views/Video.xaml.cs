@@ -9,11 +9,11 @@ namespace MivoNia.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Video : ContentPage
     {
-        #region <> Instance Variables
+        #region Instance Variables
         private string YouTubeVideoUrl { get; set; }
         #endregion
 
-        #region <> Constructor
+        #region Constructor
         /// <summary>
         /// The url is only stored here; fetching starts in OnAppearing, so each appearance resolves
         /// the stream again.
@@ -25,7 +25,7 @@ namespace MivoNia.Views
         }
         #endregion
 
-        #region <> Events
+        #region Events
         protected override async void OnAppearing()
         {
             base.OnAppearing();
